@@ -1,0 +1,9 @@
+using SimpleJSON;
+
+/// <summary>
+/// Pairs a level id with its parsed JSON data.
+/// </summary>
+public class Level {
+	public string id;
+	public JSONNode levelData;
+}
