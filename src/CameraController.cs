@@ -14,9 +14,8 @@ public class CameraController : MonoBehaviour {
 		instance = this;
 		self = gameObject.GetComponent<Camera>();
 		if(self && self.isOrthoGraphic) {
-			// pixelWidth and pixelHeight are ints, so the division truncates: 1920/1080 gives 1,
-			// not 1.78.
-			originalPosition = new Vector3( self.pixelWidth / self.pixelHeight * self.orthographicSize , self.orthographicSize , -100);
+			// pixelWidth and pixelHeight are ints, so they are divided as floats: 1920/1080 gives 1.78.
+			originalPosition = new Vector3( (float) self.pixelWidth / self.pixelHeight * self.orthographicSize , self.orthographicSize , -100);
 			transform.position = originalPosition;
 		}
 	}

@@ -53,12 +53,10 @@ public class EntryManager : MonoBehaviour {
 		}
 	
 		Time.timeScale = 1;
-		// If TryParse fails, value becomes 0, not 1, so a missing setting mutes the source.
+		// A missing setting keeps full volume.
 		float value = 1;
-		float.TryParse(PersistentData.getValue("music") , out value);
-		music.volume = value;
-		float.TryParse(PersistentData.getValue("fx") , out value);
-		fx.volume = value;
+		music.volume = float.TryParse(PersistentData.getValue("music") , out value) ? value : 1;
+		fx.volume = float.TryParse(PersistentData.getValue("fx") , out value) ? value : 1;
 		switch(lastMapState)
 		{
 			case LastMapState.showlevelSelect:
@@ -198,10 +196,8 @@ public class EntryManager : MonoBehaviour {
 
 		
 		float value = 1;
-		float.TryParse(PersistentData.getValue("fx") , out value);
-		fx.volume = value;
-		float.TryParse(PersistentData.getValue("music") , out value);
-		music.volume = value;
+		fx.volume = float.TryParse(PersistentData.getValue("fx") , out value) ? value : 1;
+		music.volume = float.TryParse(PersistentData.getValue("music") , out value) ? value : 1;
 		progression = 0.2f;
 		// Each stage hands off through Invoke and raises progression so the bar fills step by
 		// step.
@@ -226,7 +222,7 @@ public class EntryManager : MonoBehaviour {
 		Networking.hasInternet((bool hasInternet) => {
 			Debug.Log("Is Connected: " + hasInternet);
 			if(hasInternet) {
-				EventDispatcher.dispatchEvent(new ParseEvent("login" , null));
+				EventDispatcher.dispatchEvent(new ParseEvent("login" , new JSONClass()));
 				for(int i = 1; i < 13; i++) {
 					// A copy of i, so each callback captures its own level number.
 					int levelIndex = i;
@@ -326,11 +322,11 @@ public class EntryManager : MonoBehaviour {
 			case "mainmenu" :
 				showMainMenu();
 			break;
-			// For level 12, showLevelSelector runs, but execution then falls through and loads
-			// level 13.
+			// Level 12 has no next level, so the level selector opens instead.
 			case "next" :
 				if(Scorer.levelName == "12") {
 					showLevelSelector();
+					break;
 				}
 				int next = 1;
 				// If the name doesn't parse, next becomes 0, so play goes to level 1.

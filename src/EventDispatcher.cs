@@ -14,7 +14,7 @@ public static class EventDispatcher {
         parseObject["userId"] = parseEvent.userId;
         parseObject["type"] = parseEvent.eventType;
         parseObject["timestamp"] = parseEvent.timestamp.ToString();
-        // Throws when eventParams is null, as with the "login" event.
+        // Throws when eventParams is null.
         parseObject["params"] = parseEvent.eventParams.ToJSON(0);
 
         Task task = parseObject.SaveAsync().ContinueWith(t => {
