@@ -16,8 +16,7 @@ public class Networking
     }
 
 	/// <summary>
-	/// Success of the config fetch counts as being online. The callback is kept in a static field,
-	/// so overlapping calls share the latest one.
+	/// Success of the config fetch counts as being online. Each call answers its own callback.
 	/// </summary>
 	public static void hasInternet(Callback callback)
 	{
@@ -27,11 +26,11 @@ public class Networking
         ParseConfig.GetAsync().ContinueWith(t => {
             if (t.IsFaulted)
             {
-                _callback(false);
+                callback(false);
             }
             else
             {
-                _callback(true);
+                callback(true);
                 var config = t.Result;
 
    
@@ -40,12 +39,17 @@ public class Networking
 	}
 
     /// <summary>
-    /// Writes into GameConfig before invoking the callback; a missing row makes Result null and
-    /// throws.
+    /// Writes into GameConfig before invoking the callback; a failed query or a missing row
+    /// answers null and leaves GameConfig as it was.
     /// </summary>
     public static void downloadMap(string id, MapCallback callback) {        
         ParseQuery<ParseObject> query = ParseObject.GetQuery("levels").WhereEqualTo("mapId", id);
         query.FirstAsync().ContinueWith(t => {
+            if (t.IsFaulted || t.Result == null)
+            {
+                callback(null);
+                return;
+            }
             ParseObject result = t.Result;
             string map = result.Get<string>("map");
             int mapid = 1;
@@ -58,14 +62,19 @@ public class Networking
     public static void downloadMaps(MapsCallback callback)  {        
         ParseQuery<ParseObject> query = ParseObject.GetQuery("levels");
         query.FindAsync().ContinueWith(t => {
+            if (t.IsFaulted)
+            {
+                callback(null);
+                return;
+            }
             Dictionary<int, string> maps = new Dictionary<int, string>();
             IEnumerable<ParseObject> Levels = t.Result;
             foreach(var level in Levels) {
                 int mapid = 1;
                 int.TryParse(level.Get<string>("mapId") , out mapid);
-                // Add throws when two rows share a mapId, or when two unparsable ids both map to
-                // 0.
-                maps.Add(mapid , level.Get<string>("map"));
+                // When two rows share a mapId, or two unparsable ids both map to 0, the first row wins,
+                // as in downloadMap.
+                maps.TryAdd(mapid , level.Get<string>("map"));
             }
             callback(maps);
         });

@@ -80,13 +80,11 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void ServerLackingALevelOpensMenuByTheTimeOut() {
+	public void ServerLackingALevelKeepsTheShippedOneAndOpensTheMenu() {
 		File.WriteAllText(Path.Combine(server, "levels.json"), "[]");
 		menu();
-		Engine.run(2.5f);
-		Assert.Null(find("mainMenuPanel"));
-		Engine.run(1.5f);
 		Assert.NotNull(find("mainMenuPanel"));
+		Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "levels", "5.json")), File.ReadAllText(Path.Combine(save, "5.json")));
 	}
 
 	[Fact]
@@ -241,7 +239,7 @@ public class GameTests {
 
 	[Fact]
 	public async Task NetworkingAnswersFromTheServer() {
-		File.WriteAllText(Path.Combine(server, "levels.json"), "[{\"mapId\":\"2\",\"map\":\"two\"}]");
+		File.WriteAllText(Path.Combine(server, "levels.json"), "[{\"mapId\":\"2\",\"map\":\"two\"},{\"mapId\":\"2\",\"map\":\"again\"}]");
 		var online = new TaskCompletionSource<bool>();
 		Networking.hasInternet(b => online.SetResult(b));
 		Assert.True(await online.Task);
@@ -251,11 +249,17 @@ public class GameTests {
 		Assert.Equal("two", GameConfig.getLevel(2));
 		var maps = new TaskCompletionSource<System.Collections.Generic.Dictionary<int, string>>();
 		Networking.downloadMaps(m => maps.SetResult(m));
-		Assert.Equal("two", (await maps.Task)[2]);
+		Assert.Equal("two", (await maps.Task.WaitAsync(TimeSpan.FromSeconds(5)))[2]);
+		var missing = new TaskCompletionSource<string>();
+		Networking.downloadMap("3", m => missing.SetResult(m));
+		Assert.Null(await missing.Task.WaitAsync(TimeSpan.FromSeconds(5)));
 		Environment.SetEnvironmentVariable("PARSE_SERVER_DIR", null);
 		var offline = new TaskCompletionSource<bool>();
 		Networking.hasInternet(b => offline.SetResult(b));
 		Assert.False(await offline.Task);
+		var offlineMaps = new TaskCompletionSource<System.Collections.Generic.Dictionary<int, string>>();
+		Networking.downloadMaps(m => offlineMaps.SetResult(m));
+		Assert.Null(await offlineMaps.Task.WaitAsync(TimeSpan.FromSeconds(5)));
 	}
 
 	[Fact]
