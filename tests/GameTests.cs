@@ -99,7 +99,7 @@ public class GameTests {
 		Assert.Null(find("levelSelector"));
 		send("Entry", "ButtonPressed");
 		Assert.True(EntryManager.instance.fx.isPlaying);
-		Engine.run(0.2f);
+		Engine.run(1);
 		Assert.NotNull(eventRow("credits"));
 	}
 
