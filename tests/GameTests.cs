@@ -46,7 +46,7 @@ public class GameTests {
 
 	static void menu() {
 		Engine.load("menu");
-		Engine.run(1);
+		Engine.run(2);
 	}
 
 	static void play(string name, string map) {
