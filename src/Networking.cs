@@ -31,9 +31,6 @@ public class Networking
             else
             {
                 callback(true);
-                var config = t.Result;
-
-   
             }
         });
 	}
@@ -50,8 +47,7 @@ public class Networking
                 callback(null);
                 return;
             }
-            ParseObject result = t.Result;
-            string map = result.Get<string>("map");
+            string map = t.Result.Get<string>("map");
             int mapid = 1;
             int.TryParse(id , out mapid);
             GameConfig.updateLevel(mapid, map);
@@ -68,8 +64,7 @@ public class Networking
                 return;
             }
             Dictionary<int, string> maps = new Dictionary<int, string>();
-            IEnumerable<ParseObject> Levels = t.Result;
-            foreach(var level in Levels) {
+            foreach(var level in t.Result) {
                 int mapid = 1;
                 int.TryParse(level.Get<string>("mapId") , out mapid);
                 // When two rows share a mapId, or two unparsable ids both map to 0, the first row wins,
