@@ -1,6 +1,5 @@
 using UnityEngine;
 using Parse;
-using System.Threading.Tasks;
 
 
 public static class EventDispatcher {
@@ -17,7 +16,7 @@ public static class EventDispatcher {
         // Throws when eventParams is null.
         parseObject["params"] = parseEvent.eventParams.ToJSON(0);
 
-        Task task = parseObject.SaveAsync().ContinueWith(t => {
+        parseObject.SaveAsync().ContinueWith(t => {
           if (t.IsCanceled) {
             Debug.Log("Event cancelled");
           } else if (t.IsFaulted) {
