@@ -124,8 +124,6 @@ public class MapUtils : MonoBehaviour {
 		int i = 0;
 		JSONClass map = new JSONClass();
 
-		string filename = levelToSaveName;
-		
 		map["map"]["speed"].AsFloat = MapController.instance.speed;
 		map["map"]["startingPlayerColor"].AsInt = (int) startingPlayerColor;
 		foreach(Transform child in obstacles.transform) {
@@ -139,8 +137,7 @@ public class MapUtils : MonoBehaviour {
 			map["map"]["obstacles"][i++]["scale"].AsFloat = obs.transform.localScale.x;
 		}
 
-		string result = map.ToJSON(0);
-		saveData(result);
+		saveData(map.ToJSON(0));
 	}
 
 
